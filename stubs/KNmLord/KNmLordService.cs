@@ -48,7 +48,7 @@ namespace KNmLord
         {
             string password;
             pDataOUT = null;
-            if (pDataIN.Length < 2 || !Users.TryGetValue("" + pDataIN[0], out password) || password != "" + pDataIN[1])
+            if (!Users.TryGetValue("" + pDataIN[0], out password) || password != "" + pDataIN[1])
             {
                 pStError = "Usuario o clave incorrectos";
                 return 1;
