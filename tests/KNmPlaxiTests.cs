@@ -225,12 +225,22 @@ namespace KNmPlaxiBD.Tests
         {
             using (KNmPlaxi plaxi = Connect())
             {
-                plaxi.AsignaEmpresa(new object[] { "E01" });
+                int errorCount, recsOut;
+                object ownerData = null, parameters = "";
+                plaxi.AS_ApplyUpdates("Lost", new byte[] { 1 }, 0, out errorCount, ref ownerData);
+                RestartServer();
+                Assert.Equal(new byte[] { 1 }, plaxi.AS_GetRecords("Lost", -1, out recsOut, 0, "", ref parameters, ref ownerData));
+
+                // A timed-out statement or update may have run: it is reported, not sent again,
+                // and the next call goes through the new session.
                 RestartServer();
                 object dataOut;
                 string error;
+                Assert.Throws<COMException>(() => plaxi.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
                 Assert.Equal(1, plaxi.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
                 Assert.Equal(new object[] { null, "select 1" }, dataOut);
+                RestartServer();
+                Assert.Throws<COMException>(() => plaxi.AS_ApplyUpdates("Lost", new byte[] { 2 }, 0, out errorCount, ref ownerData));
             }
         }
 

@@ -26,7 +26,7 @@ namespace KNmLord
             foreach (string pair in users)
                 Users[pair.Split('=')[0]] = pair.Substring(pair.IndexOf('=') + 1);
             ServiceHost host = new ServiceHost(typeof(KNmLordService));
-            host.AddServiceEndpoint(typeof(IKNmPlaxiWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + port + "/KNmPlaxiWCF");
+            host.AddServiceEndpoint(typeof(IKNmPlaxiWCF), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + port + "/KNmPlaxiWCF");
             host.Open();
             return host;
         }

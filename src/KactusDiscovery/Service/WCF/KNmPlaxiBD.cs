@@ -53,12 +53,9 @@ namespace KNmPlaxiBD
             }
             catch (System.TimeoutException e)
             {
-                /*Inicializar y reintentar*/
+                /*Inicializar sin reintentar: el servidor pudo haber aplicado los cambios*/
                 InicializaServer();
-                object data = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (data == null)
-                    return DBNull.Value;
-                return data;
+                throw new System.Runtime.InteropServices.COMException(e.Message);
             }
             catch (Exception e)
             {
@@ -512,14 +509,9 @@ namespace KNmPlaxiBD
             }
             catch (System.TimeoutException e)
             {
-                //Reintento
+                //Sin reintento: el servidor pudo haber ejecutado la sentencia
                 InicializaServer();
-                object[] gData = (object[])pDataIN;
-                object[] local_data_out;
-                int p_stOut = com.EjecutarSQL(gData, out local_data_out, out pStError);
-                pDataOUT = local_data_out;
-
-                return p_stOut;
+                throw new System.Runtime.InteropServices.COMException(e.Message);
             }
             catch (Exception e)
             {

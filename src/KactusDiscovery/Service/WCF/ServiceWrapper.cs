@@ -10,7 +10,7 @@ namespace KactusDiscovery
         /// <param name="valueB">nombre del servicio</param>
         public ServiceWrapper(string valueA, string valueB)
         {
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
             Channel = factory.CreateChannel();
         }
     }
