@@ -7,7 +7,7 @@ namespace KNmPlaxiBD
     [Guid("DF37794D-FF13-44BD-85FC-4E11700C9631")]
     public interface IKNmPlaxi
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string serviceName);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

@@ -24,8 +24,8 @@ namespace KNmPlaxiBD
 
         //WCF
 
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_serviceName;
         #region MIDAS.IAppServer Members
         /**************************************************************/
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
@@ -268,12 +268,12 @@ namespace KNmPlaxiBD
 
 
         
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string serviceName)
         {
 
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<IKNmPlaxiWCF>(valueA, valueB).Channel;
+            g_host = host;
+            g_serviceName = serviceName;
+            com = new ServiceWrapper<IKNmPlaxiWCF>(host, serviceName).Channel;
         }
 
         /**************************************************************/
@@ -528,7 +528,7 @@ namespace KNmPlaxiBD
         #endregion
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_serviceName);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1) //1 es cuando el login es incorrecto
             {
                 throw new COMException(g_Txterror);

@@ -6,11 +6,11 @@ namespace KactusDiscovery
     {
         public T Channel { get; private set; }
 
-        /// <param name="valueA">host:port del servidor de aplicaciones</param>
-        /// <param name="valueB">nombre del servicio</param>
-        public ServiceWrapper(string valueA, string valueB)
+        /// <param name="host">host:port del servidor de aplicaciones</param>
+        /// <param name="serviceName">nombre del servicio</param>
+        public ServiceWrapper(string host, string serviceName)
         {
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), new EndpointAddress("net.tcp://" + host + "/" + serviceName));
             Channel = factory.CreateChannel();
         }
     }
