@@ -282,9 +282,8 @@ namespace KNmPlaxiBD
             try
             {
                 g_data_in = p_data_in;
-                object[] local_data_in = (object[])p_data_in;
                 object[] local_data_out;
-                int level = com.ProgramLogin(local_data_in, out local_data_out, out p_txtError);
+                int level = com.ProgramLogin((object[])p_data_in, out local_data_out, out p_txtError);
                 p_data_out = local_data_out;
                 return level;
             }
@@ -406,9 +405,8 @@ namespace KNmPlaxiBD
         {
             try
             {
-                object[] local_arrPrograma = (object[])pArrPrograma;
                 object[] local_data_out;
-                com.BuscarPathProgramaArreglo(local_arrPrograma, pStParams, pStTipUsua, pStCodUsua, out local_data_out);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out local_data_out);
                 pDataOUT = local_data_out;
             }
             catch (FaultException e)
@@ -433,9 +431,7 @@ namespace KNmPlaxiBD
         {
             try
             {
-                object[] local_data_in = (object[])pDataIN;
-                int p_stOut = com.GenerarRMT(local_data_in);
-                return p_stOut;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -459,8 +455,7 @@ namespace KNmPlaxiBD
         {
             try
             {
-                object[] local_arrPrograma = (object[])pDataIN;
-                com.AsignaEmpresa(local_arrPrograma);
+                com.AsignaEmpresa((object[])pDataIN);
                 
             }
             catch (FaultException e)
@@ -485,9 +480,8 @@ namespace KNmPlaxiBD
         {
             try
             {
-                object[] gData = (object[])pDataIN;
                 object[] local_data_out;
-                int p_stOut = com.EjecutarSQL(gData, out local_data_out, out pStError);
+                int p_stOut = com.EjecutarSQL((object[])pDataIN, out local_data_out, out pStError);
                 pDataOUT = local_data_out;
                 
                 return p_stOut;
@@ -500,9 +494,8 @@ namespace KNmPlaxiBD
             {
                 //Reintento
                 InicializaServer();
-                object[] gData = (object[])pDataIN;
                 object[] local_data_out;
-                int p_stOut = com.EjecutarSQL(gData, out local_data_out, out pStError);
+                int p_stOut = com.EjecutarSQL((object[])pDataIN, out local_data_out, out pStError);
                 pDataOUT = local_data_out;
 
                 return p_stOut;
