@@ -264,7 +264,7 @@ namespace KNmPlaxiBD
         #endregion
 
 
-        #region IKNmLord Members
+        #region IKNmPlaxi Members
 
 
         
